@@ -106,6 +106,8 @@ public class PlayerController : MonoBehaviour
                             anim.SetTrigger("Jump");
                         }
                     }
+                    if (Input.GetKeyDown(KeyCode.Joystick1Button3))
+                        StartCoroutine(fire());
                     break;
                 case Tag.Player2:
                     if (grounded)
@@ -116,6 +118,8 @@ public class PlayerController : MonoBehaviour
                             anim.SetTrigger("Jump");
                         }
                     }
+                    if (Input.GetKeyDown(KeyCode.Joystick2Button3))
+                        StartCoroutine(fire());
                     break;
              }
 
