@@ -94,7 +94,7 @@ namespace UnityEngine
         /// <summary>Clones the original's object and its components into the scene.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject from = original as GameObject ?? (original as Component).gameObject;
+            GameObject from = Owner(original);
             var copy = new GameObject(from.name) { tag = from.tag, layer = from.layer };
             copy.SetActive(from.activeSelf);
             copy.transform.position = from.transform.position;
@@ -110,11 +110,13 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T copy = Instantiate(original);
-            (copy as GameObject ?? (copy as Component).gameObject).transform.position = position;
+            Owner(copy).transform.position = position;
             return copy;
         }
 
         public static void Destroy(Object obj) => ((GameObject)obj).Remove();
+
+        static GameObject Owner(Object obj) => obj as GameObject ?? ((Component)obj).gameObject;
     }
 
     public class GameObject : Object
@@ -275,10 +277,10 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask) =>
-            Host.Colliders(layerMask).FirstOrDefault(c => c.Gap(point, 0, 0) <= radius);
+            Host.Active<Collider2D>(layerMask).FirstOrDefault(c => c.Gap(point, 0, 0) <= radius);
 
         public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask) =>
-            Host.Colliders(layerMask).FirstOrDefault(c => c.Gap(new Vector2((pointA.x + pointB.x) / 2, (pointA.y + pointB.y) / 2),
+            Host.Active<Collider2D>(layerMask).FirstOrDefault(c => c.Gap(new Vector2((pointA.x + pointB.x) / 2, (pointA.y + pointB.y) / 2),
                 Math.Abs(pointA.x - pointB.x) / 2, Math.Abs(pointA.y - pointB.y) / 2) <= 0);
     }
 
@@ -290,7 +292,7 @@ namespace UnityEngine
     {
         public const float deltaTime = 0.02f;
         static int frames;
-        public static double time => frames * (double)deltaTime;
+        public static double time => frames * 0.02;
         public static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         public static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static readonly List<GameObject> objects = new List<GameObject>();
@@ -317,14 +319,12 @@ namespace UnityEngine
         {
             keys.UnionWith(down);
             frames++;
-            foreach (MonoBehaviour behaviour in Behaviours())
-                if (behaviour.gameObject.Active && started.Add(behaviour))
-                    Send(behaviour, "Start");
+            Call("Start");
             Call("FixedUpdate");
             Step();
             Call("Update");
             foreach (Coroutine coroutine in coroutines.ToList())
-                if (coroutines.Contains(coroutine) && coroutine.due <= time)
+                if (coroutines.Contains(coroutine) && coroutine.due <= time + 1e-9)
                     Resume(coroutine);
             keys.Clear();
         }
@@ -336,12 +336,11 @@ namespace UnityEngine
                 Frame();
         }
 
-        static List<MonoBehaviour> Behaviours() => objects.ToList().SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
-
+        /// <summary>Calls Start once on each new behaviour, and the other methods on the started ones.</summary>
         static void Call(string method)
         {
-            foreach (MonoBehaviour behaviour in Behaviours())
-                if (behaviour.gameObject.Active && started.Contains(behaviour))
+            foreach (MonoBehaviour behaviour in Active<MonoBehaviour>())
+                if (behaviour.gameObject.Active && (method == "Start" ? started.Add(behaviour) : started.Contains(behaviour)))
                     Send(behaviour, method);
         }
 
@@ -358,8 +357,9 @@ namespace UnityEngine
             coroutines.Add(coroutine);
         }
 
-        internal static IEnumerable<Collider2D> Colliders(int layerMask) =>
-            objects.Where(o => o.Active && (layerMask & 1 << o.layer) != 0).SelectMany(o => o.components.OfType<Collider2D>()).ToList();
+        /// <summary>The components of that type on the active objects whose layer is in the mask.</summary>
+        internal static List<T> Active<T>(int layerMask = ~0) =>
+            objects.Where(o => o.Active && (layerMask & 1 << o.layer) != 0).SelectMany(o => o.components.OfType<T>()).ToList();
 
         /// <summary>
         /// Pulls each body down and moves it by its velocity; a falling body stops on top of a solid
@@ -368,7 +368,7 @@ namespace UnityEngine
         /// </summary>
         static void Step()
         {
-            foreach (Rigidbody2D body in objects.Where(o => o.Active).SelectMany(o => o.components.OfType<Rigidbody2D>()).ToList())
+            foreach (Rigidbody2D body in Active<Rigidbody2D>())
             {
                 Collider2D box = body.GetComponent<Collider2D>();
                 float halfX = box ? box.size.x / 2 : 0, halfY = box ? box.size.y / 2 : 0;
@@ -376,7 +376,7 @@ namespace UnityEngine
                 Vector3 p = body.transform.position;
                 float bottom = p.y - halfY;
                 p += new Vector3(body.velocity.x * deltaTime, body.velocity.y * deltaTime, 0);
-                foreach (Collider2D ground in Colliders(~0).Where(c => !c.isTrigger && !c.GetComponent<Rigidbody2D>()))
+                foreach (Collider2D ground in Active<Collider2D>().Where(c => !c.isTrigger && !c.GetComponent<Rigidbody2D>()))
                 {
                     Vector3 g = ground.transform.position;
                     float top = g.y + ground.size.y / 2;
@@ -389,7 +389,7 @@ namespace UnityEngine
                 body.transform.position = p;
                 if (!box)
                     continue;
-                foreach (Collider2D other in Colliders(~0).Where(c => !c.isTrigger && c != box))
+                foreach (Collider2D other in Active<Collider2D>().Where(c => !c.isTrigger && c != box))
                 {
                     if (other.Gap(p, halfX, halfY) > 0)
                         touching.Remove((box, other));
