@@ -124,30 +124,30 @@ public class GameTests
     [Fact]
     public void CollectablesSpawnFrom3sInPlayAtMostTwoOnWholePlacesClearOfGroundAndPlayers()
     {
+        Transform spawner = Scene.Spawner.transform;
         Play();
         Host.Run(0.8);
-        Assert.Equal(0, Scene.Spawner.transform.childCount);
+        Assert.Equal(0, spawner.childCount);
         Host.Run(0.3);
-        Assert.Equal(1, Scene.Spawner.transform.childCount);
-        Host.Frame(KeyCode.Joystick1Button7);
+        Assert.Equal(1, spawner.childCount);
         Host.Run(6);
-        Assert.Equal(1, Scene.Spawner.transform.childCount);
-        Host.Frame(KeyCode.Joystick1Button2);
-        for (int i = 0; i < 750; i++)
+        Assert.Equal(2, spawner.childCount);
+        for (int i = 0; i < 60; i++)
         {
-            Host.Frame();
-            Assert.InRange(Scene.Spawner.transform.childCount, 1, 2);
-        }
-        Assert.Equal(2, Scene.Spawner.transform.childCount);
-        for (int i = 0; i < 2; i++)
-        {
-            Vector3 p = Scene.Spawner.transform.GetChild(i).position;
+            Vector3 p = spawner.GetChild(0).position;
             Assert.InRange(p.x, -8f, 7f);
             Assert.InRange(p.y, -4f, 3f);
             Assert.Equal(Math.Round(p.x), p.x);
             Assert.Equal(Math.Round(p.y), p.y);
             Assert.Null(Physics2D.OverlapArea(new Vector2(p.x - 0.5f, p.y - 0.5f), new Vector2(p.x + 0.5f, p.y + 0.5f), 1 << 8 | 1 << 9));
+            UnityEngine.Object.Destroy(spawner.GetChild(0).gameObject);
+            Host.Run(3);
+            Assert.Equal(2, spawner.childCount);
         }
+        Host.Frame(KeyCode.Joystick1Button7);
+        UnityEngine.Object.Destroy(spawner.GetChild(0).gameObject);
+        Host.Run(6);
+        Assert.Equal(1, spawner.childCount);
     }
 
     [Fact]
@@ -197,7 +197,9 @@ public class GameTests
         Host.Frame();
         Assert.False(item);
         Assert.False(Scene.Player2.CurrentTime.gameObject.activeSelf);
-        Host.Run(6.5);
+        Host.Run(3);
+        Give(Scene.Player2);
+        Host.Run(3.5);
         Assert.Equal(0, Scene.Player2.score);
     }
 
