@@ -368,6 +368,7 @@ namespace UnityEngine
         /// </summary>
         static void Step()
         {
+            List<Collider2D> solids = Active<Collider2D>().Where(c => !c.isTrigger).ToList();
             foreach (Rigidbody2D body in Active<Rigidbody2D>())
             {
                 Collider2D box = body.GetComponent<Collider2D>();
@@ -376,7 +377,7 @@ namespace UnityEngine
                 Vector3 p = body.transform.position;
                 float bottom = p.y - halfY;
                 p += new Vector3(body.velocity.x * deltaTime, body.velocity.y * deltaTime, 0);
-                foreach (Collider2D ground in Active<Collider2D>().Where(c => !c.isTrigger && !c.GetComponent<Rigidbody2D>()))
+                foreach (Collider2D ground in solids.Where(c => !c.GetComponent<Rigidbody2D>()))
                 {
                     Vector3 g = ground.transform.position;
                     float top = g.y + ground.size.y / 2;
@@ -389,7 +390,7 @@ namespace UnityEngine
                 body.transform.position = p;
                 if (!box)
                     continue;
-                foreach (Collider2D other in Active<Collider2D>().Where(c => !c.isTrigger && c != box))
+                foreach (Collider2D other in solids.Where(c => c != box))
                 {
                     if (other.Gap(p, halfX, halfY) > 0)
                         touching.Remove((box, other));
