@@ -18,7 +18,7 @@ public class FireIteration : MonoBehaviour
     void Start()
     {
         // Read once, so later turns of the player do not steer a bolt already in flight.
-        direction = (int)PlayerController.PlayerDirection;
+        direction = (int)playerName.GetComponent<PlayerController>().PlayerDirection;
     }
 
     // Update is called once per frame
@@ -28,9 +28,9 @@ public class FireIteration : MonoBehaviour
 
         Collider2D inPlayer = Physics2D.OverlapCircle(transform.position, 0.18f, player);
         Debug.Log("parent name ");
-        // Hits on the parent object, the player that fired it, are skipped by name, so a bolt does
+        // Hits on playerName, the player that fired it, are skipped by name, so a bolt does
         // not explode on its shooter.
-        if (inPlayer == null || inPlayer.gameObject.name != transform.parent.gameObject.name)
+        if (inPlayer == null || inPlayer.gameObject.name != playerName.gameObject.name)
         {
             if (inPlayer != null)
                 print("col name" + inPlayer.gameObject.name);

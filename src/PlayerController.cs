@@ -10,9 +10,9 @@ public class PlayerController : MonoBehaviour
 {
 
     /// <summary>
-    /// Static and shared, so both players write the same facing; the last one to move decides it.
+    /// This player's facing, set when it moves at full deflection.
     /// </summary>
-    public static Direction PlayerDirection = Direction.Left;
+    public Direction PlayerDirection = Direction.Left;
 
     private Rigidbody2D myrigidBody;
 
@@ -75,6 +75,7 @@ public class PlayerController : MonoBehaviour
         {
             myrigidBody.AddForce(new Vector2(0, jumpForce), ForceMode2D.Impulse);
             anim.SetTrigger("Jump");
+            grounded = false;
         }
     }
     void Update()
@@ -146,8 +147,7 @@ public class PlayerController : MonoBehaviour
             }
 
             // The picked item is only hidden, not destroyed, so a hit from layer 10 can still
-            // remove it; a new pickup replaces colect and starts another countdown without
-            // stopping the old one.
+            // remove it; a new pickup replaces colect and restarts the countdown.
             Collider2D _colec = Physics2D.OverlapCircle(transform.position, 0.5f, collectables);
             if (_colec)
             {
@@ -156,7 +156,8 @@ public class PlayerController : MonoBehaviour
                 CurrentTime.transform.gameObject.SetActive(true);
                 text = CurrentTime.transform.GetChild(0).gameObject.GetComponent<Text>();
                 counter = 5;
-
+                if (counterRoutine != null)
+                    StopCoroutine(counterRoutine);
                 counterRoutine = StartCoroutine(Counter());
             }
         }
@@ -212,11 +213,11 @@ public class PlayerController : MonoBehaviour
     IEnumerator fire()
     {
         yield return new WaitForSeconds(0.3f);
-        // Spawns 0.7 units ahead of the player on the facing side, parented to the player so the
-        // bolt can recognise its shooter.
+        // Spawns 0.7 units ahead of the player on the facing side, handed the player so the bolt
+        // can recognise its shooter.
         Transform tempObj = Instantiate(FireBolt, new Vector2(transform.position.x + (int)PlayerDirection * 0.7f,
                                               transform.position.y), new Quaternion());
-        tempObj.SetParent(transform);
+        tempObj.GetComponent<FireIteration>().playerName = transform;
     }
     /// <summary>
     /// Touching layer 10 while holding an item drops it and cancels the score countdown.

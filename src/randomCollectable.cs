@@ -59,7 +59,10 @@ public class randomCollectable : MonoBehaviour
             Vector2 left_bottom;
             Vector2 topleft;
             Vector2 pos;
+            int tries = 100;
             do{
+                if (tries-- == 0)
+                    return;
                 // The int overload returns whole values with the upper bound excluded, so x is in
                 // -8..7 and y in -4..3.
                 pos = new Vector2(Random.Range(-8, 8),

@@ -12,7 +12,6 @@ public class GameTests
     public GameTests()
     {
         CameraMove.game_state = GameState.StartMenu;
-        PlayerController.PlayerDirection = Direction.Left;
         Scene.Build();
     }
 
@@ -91,12 +90,12 @@ public class GameTests
         Host.Run(0.5);
         Assert.InRange(Scene.Player1.transform.position.x, -1f, -0.5f);
         Assert.True(Scene.Player1.GetComponent<SpriteRenderer>().flipX);
-        Assert.Equal(Direction.Right, PlayerController.PlayerDirection);
+        Assert.Equal(Direction.Right, Scene.Player1.PlayerDirection);
         Host.axes["P1Horizontal"] = -0.5f;
         Host.Run(0.5);
         Assert.InRange(Scene.Player1.transform.position.x, -2f, -1.5f);
         Assert.True(Scene.Player1.GetComponent<SpriteRenderer>().flipX);
-        Assert.Equal(Direction.Right, PlayerController.PlayerDirection);
+        Assert.Equal(Direction.Right, Scene.Player1.PlayerDirection);
     }
 
     [Fact]
@@ -167,7 +166,11 @@ public class GameTests
         Assert.True(Lit(Scene.Player1, 0));
         Assert.False(Lit(Scene.Player1, 1));
         Give(Scene.Player1);
-        Host.Run(6.1);
+        Host.Run(3);
+        Give(Scene.Player1);
+        Host.Run(5.9);
+        Assert.Equal(1, Scene.Player1.score);
+        Host.Run(0.2);
         Assert.Equal(2, Scene.Player1.score);
         Assert.True(Lit(Scene.Player1, 1));
         Assert.Equal(GameState.OnPlay, CameraMove.game_state);
@@ -208,16 +211,20 @@ public class GameTests
     {
         Play();
         Host.axes["P1Horizontal"] = 1;
+        Host.axes["P2Horizontal"] = -1;
         Host.Frame();
-        Host.axes["P1Horizontal"] = 0;
+        Host.axes.Clear();
         Transform shooter = Scene.Player1.transform;
         Host.Frame(KeyCode.Joystick1Button3);
         Host.Run(0.28);
-        Assert.Equal(1, shooter.childCount);
+        Assert.DoesNotContain(Host.objects, o => o.name == "Fire Bolt");
         Host.Run(0.04);
-        Transform bolt = shooter.GetChild(1);
+        Transform bolt = Host.objects.Single(o => o.name == "Fire Bolt").transform;
         Assert.Equal(shooter.position.x + 0.7f, bolt.position.x, 0.06f);
-        Host.Run(2);
+        Host.axes["P1Horizontal"] = -0.5f;
+        Host.Run(0.4);
+        Host.axes.Clear();
+        Host.Run(1.6);
         Assert.False(bolt);
         GameObject explosion = Host.objects.Single(o => o.layer == 10);
         Assert.InRange(explosion.transform.position.x, 2f, 2.5f);
@@ -226,8 +233,8 @@ public class GameTests
 
         Host.Frame(KeyCode.Joystick1Button3);
         Host.Run(0.32);
-        // The other player turns before the bolt's first frame, and the bolt reads the shared facing.
-        PlayerController.PlayerDirection = Direction.Left;
+        // The shooter turns before the bolt's first frame, so the bolt flies back through it.
+        Scene.Player1.PlayerDirection = Direction.Left;
         Host.Run(3);
         Assert.InRange(Host.objects.Single(o => o.layer == 10).transform.position.x, -9f, -8.5f);
     }
