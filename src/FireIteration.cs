@@ -37,7 +37,7 @@ public class FireIteration : MonoBehaviour
             if (Physics2D.OverlapCircle(transform.position, 0.18f, groundLayers) || Physics2D.OverlapCircle(transform.position, 0.18f, player))
             {
                 Instantiate(explosion, transform.position, new Quaternion());
-                Destroy(transform.gameObject);
+                Destroy(gameObject);
             }
         }
 
@@ -49,6 +49,6 @@ public class FireIteration : MonoBehaviour
     {
         yield return new WaitForSeconds(3);
         Instantiate(explosion, transform.position, new Quaternion());
-        Destroy(transform.gameObject);
+        Destroy(gameObject);
     }
 }

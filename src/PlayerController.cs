@@ -47,7 +47,7 @@ public class PlayerController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        CurrentTime.transform.gameObject.SetActive(false);
+        CurrentTime.gameObject.SetActive(false);
         anim = GetComponent<Animator>();
         grounded = false;
         myrigidBody = GetComponent<Rigidbody2D>();
@@ -87,7 +87,7 @@ public class PlayerController : MonoBehaviour
             // flip.
             if (deltaX == 1.0f || deltaX == -1.0f)
             {
-                sprrendere.flipX = deltaX > 0 ? true : false;
+                sprrendere.flipX = deltaX > 0;
                 PlayerDirection = deltaX > 0 ? Direction.Right : Direction.Left;
             }
             anim.SetFloat("xSpeed", Mathf.Abs(deltaX));
@@ -153,7 +153,7 @@ public class PlayerController : MonoBehaviour
             {
                 colect = _colec;
                 _colec.gameObject.SetActive(false);
-                CurrentTime.transform.gameObject.SetActive(true);
+                CurrentTime.gameObject.SetActive(true);
                 text = CurrentTime.transform.GetChild(0).gameObject.GetComponent<Text>();
                 counter = 5;
                 if (counterRoutine != null)
@@ -179,7 +179,7 @@ public class PlayerController : MonoBehaviour
         
         if (colect != null)
         {
-            CurrentTime.transform.gameObject.SetActive(false);
+            CurrentTime.gameObject.SetActive(false);
             Destroy(colect.gameObject);
 
             colect = null;
@@ -226,7 +226,7 @@ public class PlayerController : MonoBehaviour
     {
         if (collisionInfo.gameObject.layer == 10 && colect != null)
         {
-            CurrentTime.transform.gameObject.SetActive(false);
+            CurrentTime.gameObject.SetActive(false);
             Destroy(colect.gameObject);
 
             colect = null;
@@ -245,7 +245,7 @@ public class PlayerController : MonoBehaviour
             yield return new WaitForSeconds(0.0005f);
 
             time -= 0.5f;
-            Camera.main.GetComponent<Camera>().orthographicSize -= 0.0005f;
+            Camera.main.orthographicSize -= 0.0005f;
         }
     }
 

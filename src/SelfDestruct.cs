@@ -17,7 +17,7 @@ public class SelfDestruct : MonoBehaviour
     {
         if (GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime > 1.0f && !GetComponent<Animator>().IsInTransition(0))
         {
-            Destroy(this.gameObject);
+            Destroy(gameObject);
         }
     }
 }

@@ -67,11 +67,11 @@ public class randomCollectable : MonoBehaviour
                 // -8..7 and y in -4..3.
                 pos = new Vector2(Random.Range(-8, 8),
                                   Random.Range(-4, 4));
-                Vector3 new_object_size = toBeGenerated.gameObject.GetComponent<Renderer>().bounds.size;
+                Vector3 new_object_size = toBeGenerated.GetComponent<Renderer>().bounds.size;
                 left_bottom = new Vector2(pos.x - new_object_size.x/2f, pos.y - new_object_size.y/2f);
                 topleft = new Vector2(pos.x + new_object_size.x/2f, pos.y + new_object_size.y/2f);
             }while(Physics2D.OverlapArea(left_bottom, topleft, groundLayers) || Physics2D.OverlapArea(left_bottom, topleft, players));
-            GameObject tempObj = Instantiate(toBeGenerated) as GameObject;
+            GameObject tempObj = Instantiate(toBeGenerated);
             tempObj.transform.position = pos;
             tempObj.transform.SetParent(transform);
         }
