@@ -37,7 +37,7 @@ public class PlayerController : MonoBehaviour
 
     private Animator anim;
     Text text;
-    private SpriteRenderer sprrendere;
+    private SpriteRenderer spriteRenderer;
     private Tag Player;
     private Coroutine counterRoutine;
 
@@ -51,7 +51,7 @@ public class PlayerController : MonoBehaviour
         anim = GetComponent<Animator>();
         grounded = false;
         myrigidBody = GetComponent<Rigidbody2D>();
-        sprrendere = GetComponent<SpriteRenderer>();
+        spriteRenderer = GetComponent<SpriteRenderer>();
         if (playerPrefix == "P1")
         {
             Player = Tag.Player1;
@@ -87,7 +87,7 @@ public class PlayerController : MonoBehaviour
             // flip.
             if (deltaX == 1.0f || deltaX == -1.0f)
             {
-                sprrendere.flipX = deltaX > 0;
+                spriteRenderer.flipX = deltaX > 0;
                 PlayerDirection = deltaX > 0 ? Direction.Right : Direction.Left;
             }
             anim.SetFloat("xSpeed", Mathf.Abs(deltaX));
@@ -148,11 +148,11 @@ public class PlayerController : MonoBehaviour
 
             // The picked item is only hidden, not destroyed, so a hit from layer 10 can still
             // remove it; a new pickup replaces colect and restarts the countdown.
-            Collider2D _colec = Physics2D.OverlapCircle(transform.position, 0.5f, collectables);
-            if (_colec)
+            Collider2D picked = Physics2D.OverlapCircle(transform.position, 0.5f, collectables);
+            if (picked)
             {
-                colect = _colec;
-                _colec.gameObject.SetActive(false);
+                colect = picked;
+                picked.gameObject.SetActive(false);
                 CurrentTime.gameObject.SetActive(true);
                 text = CurrentTime.transform.GetChild(0).gameObject.GetComponent<Text>();
                 counter = 5;
@@ -204,7 +204,7 @@ public class PlayerController : MonoBehaviour
                 Debug.Log("You Win!!!");
                 CameraMove.game_state = GameState.Won;
 
-                StartCoroutine(re());
+                StartCoroutine(pauseAfterWin());
                 anim.SetTrigger("Win");
             }
         }
@@ -252,7 +252,7 @@ public class PlayerController : MonoBehaviour
     /// <summary>
     /// Two seconds after the win, switches to Pause, which brings up the pause overlay.
     /// </summary>
-    IEnumerator re(){
+    IEnumerator pauseAfterWin(){
         yield return new WaitForSeconds(2);
         CameraMove.game_state = GameState.Pause;
     }

@@ -57,7 +57,7 @@ public class randomCollectable : MonoBehaviour
 
 
             Vector2 left_bottom;
-            Vector2 topleft;
+            Vector2 right_top;
             Vector2 pos;
             int tries = 100;
             do{
@@ -69,8 +69,8 @@ public class randomCollectable : MonoBehaviour
                                   Random.Range(-4, 4));
                 Vector3 new_object_size = toBeGenerated.GetComponent<Renderer>().bounds.size;
                 left_bottom = new Vector2(pos.x - new_object_size.x/2f, pos.y - new_object_size.y/2f);
-                topleft = new Vector2(pos.x + new_object_size.x/2f, pos.y + new_object_size.y/2f);
-            }while(Physics2D.OverlapArea(left_bottom, topleft, groundLayers) || Physics2D.OverlapArea(left_bottom, topleft, players));
+                right_top = new Vector2(pos.x + new_object_size.x/2f, pos.y + new_object_size.y/2f);
+            }while(Physics2D.OverlapArea(left_bottom, right_top, groundLayers) || Physics2D.OverlapArea(left_bottom, right_top, players));
             GameObject tempObj = Instantiate(toBeGenerated);
             tempObj.transform.position = pos;
             tempObj.transform.SetParent(transform);
