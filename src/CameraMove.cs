@@ -16,8 +16,8 @@ public class CameraMove : MonoBehaviour
     /// Near-zero wait so each coroutine step resumes on roughly the next frame.
     /// </summary>
     private float time = 0.0000001f;
-    private float pos = -0.1f;
-    private float pos_back = 0.1f;
+    private float step = -0.1f;
+    private float step_back = 0.1f;
     public static GameState game_state = GameState.StartMenu;
     void Start()
     {
@@ -37,7 +37,7 @@ public class CameraMove : MonoBehaviour
                 game_state = GameState.Moving;
                 // Reset before each intro so a second run starts from the same speed.
                 time = 0.0000001f;
-                pos = -0.1f;
+                step = -0.1f;
                 StartCoroutine(move());
             }
         }
@@ -70,14 +70,14 @@ public class CameraMove : MonoBehaviour
         {
             if (transform.position.y > 36.5)
             {
-                pos = 0.5f;
+                step = 0.5f;
             }
             if (transform.position.y > 10f)
             {
-                pos += 0.005f;
+                step += 0.005f;
             }
             yield return new WaitForSeconds(time);
-            transform.position -= new Vector3(0f, pos, 0f);
+            transform.position -= new Vector3(0f, step, 0f);
         }
         game_state = GameState.OnPlay;
     }
@@ -89,13 +89,13 @@ public class CameraMove : MonoBehaviour
     {
         while (transform.position.y < 36f)
         {
-            pos_back += 0.005f;
+            step_back += 0.005f;
             yield return new WaitForSeconds(time);
-            transform.position += new Vector3(0f, pos_back, 0f);
+            transform.position += new Vector3(0f, step_back, 0f);
         }
-        // pos_back stays negative after this, so a later return starts by moving down until the
+        // step_back stays negative after this, so a later return starts by moving down until the
         // increments turn it positive.
-        pos_back = -0.05f;
+        step_back = -0.05f;
         StartCoroutine(bounce());
     }
 
@@ -104,7 +104,7 @@ public class CameraMove : MonoBehaviour
         while (transform.position.y > 35)
         {
             yield return new WaitForSeconds(time);
-            transform.position += new Vector3(0f, pos_back, 0f);
+            transform.position += new Vector3(0f, step_back, 0f);
         }
         game_state = GameState.StartMenu;
     }
